@@ -1,0 +1,7 @@
+namespace QuadaNia.IGE
+{
+    /// <summary>
+    /// Mutation is either turned off entirely or turned on.
+    /// </summary>
+    public enum MutationType { NoMutation, Mutation }
+}
