@@ -188,6 +188,7 @@ namespace QuadaNia.AI
         void resetValues()
         {
             iteration = 0;
+            maxError = 0;
             trainingDone = false;
         }
 
@@ -282,8 +283,7 @@ namespace QuadaNia.AI
                         errors++;
 
 
-                    // maxError keeps the signed delta with the largest magnitude and is never
-                    // reset here, so it carries over between calls.
+                    // maxError keeps the signed delta with the largest magnitude of the run.
                     if (Math.Abs(delta) > Math.Abs(maxError))
                         maxError = delta;
                     
@@ -296,12 +296,12 @@ namespace QuadaNia.AI
                 // avg is the mean signed error of this cycle; for example two rows with deltas 1
                 // and -1 give 0.
                 avg /= inputLength;
-                // avgError adds up the cycle means rather than averaging them, so it grows with
-                // the number of cycles.
                 avgError += avg;
                 if (errors == 0)
                     break;
             }
+            // AvgError is the mean of the cycle means.
+            avgError /= iteration;
             trainingDone = true;
         }
 
@@ -333,9 +333,7 @@ namespace QuadaNia.AI
                     if (delta != 0)
                         errors++;
                     
-                    // This compares against maxError without taking its absolute value, unlike the
-                    // synchronous loop.
-                    if (Math.Abs(delta) > maxError) maxError = delta;
+                    if (Math.Abs(delta) > Math.Abs(maxError)) maxError = delta;
                 }
 
                 // finish cycle
@@ -352,7 +350,6 @@ namespace QuadaNia.AI
 
             trainingDone = true;
             OnTrainComplated?.Invoke();
-            asyncTrain.Abort();
         }
         void asyncProcessing()
         {
@@ -364,7 +361,6 @@ namespace QuadaNia.AI
             processDone = true;
 
             OnProcessComplated?.Invoke(output);
-            asyncProcess.Abort();
         }
 
         void calculateWeights(int inputIndex)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using QuadaNia.AI;
 using Xunit;
 
@@ -9,6 +10,7 @@ namespace QuadaNia.Tests
     {
         static readonly float[][] inputs = { new[] { 0f, 0f }, new[] { 0f, 1f }, new[] { 1f, 0f }, new[] { 1f, 1f } };
         static readonly float[] and = { 0f, 0f, 0f, 1f };
+        static readonly float[] or = { 0f, 1f, 1f, 1f };
 
         readonly string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
 
@@ -77,6 +79,62 @@ namespace QuadaNia.Tests
             p.SetProperties(0.5f, 100);
             p.Train(0.1f);
             assertAnswers(p, and);
+        }
+
+        static void trainAsync(Perceptron p, float learnRate)
+        {
+            var trained = new ManualResetEventSlim();
+            p.OnTrainComplated = trained.Set;
+            p.AsyncProcessSpeed = 1;
+            p.TrainAsync(learnRate);
+            Assert.True(trained.Wait(10000));
+        }
+
+        [Fact]
+        public void TrainsAndProcessesOnAWorkerThread()
+        {
+            var p = new Perceptron();
+            p.Initialize(inputs, or);
+            // Weights that get every 1 wrong, so the first cycle has errors.
+            p.LoadWeights(new[] { -1f, -1f });
+            int cycles = 0;
+            p.OnPerCyclePassed = () => cycles++;
+            trainAsync(p, 0.1f);
+
+            Assert.True(p.IsTrainingDone);
+            assertAnswers(p, or);
+            // The cycle without errors ends the run before it is announced.
+            Assert.Equal(p.CyclePassed - 1, cycles);
+
+            float handed = -1f;
+            var processed = new ManualResetEventSlim();
+            p.OnProcessComplated = r => { handed = r; processed.Set(); };
+            p.ProcessAsync(new[] { 1f, 0f });
+            Assert.True(processed.Wait(10000));
+            Assert.Equal(1f, handed);
+            Assert.Equal(1f, p.LastProcessResult);
+            Assert.True(p.IsProcessDone);
+        }
+
+        [Fact]
+        public void MaxErrorAndAvgErrorDescribeTheLastRun()
+        {
+            var p = new Perceptron();
+            p.Initialize(new[] { new[] { 1f } }, new[] { 1f });
+            p.LoadWeights(new[] { -1f });
+            p.Train(0.5f);
+            // Cycle errors 1, 1, then 0.
+            Assert.Equal(3, p.CyclePassed);
+            Assert.Equal(2f / 3f, p.AvgError, 5);
+            Assert.Equal(1f, p.MaxError);
+
+            // A new run where the row is first answered 1 instead of 0: delta -1, then 0.
+            p.Initialize(new[] { new[] { 1f } }, new[] { 0f });
+            p.Reset();
+            p.LoadWeights(new[] { 1f });
+            trainAsync(p, 0.5f);
+            Assert.Equal(2, p.CyclePassed);
+            Assert.Equal(-1f, p.MaxError);
         }
 
         [Fact]
