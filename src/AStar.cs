@@ -108,6 +108,7 @@ namespace QuadaNia
 				bool duplicate = false;
 				
 				currentNode = startNode;
+				startNode.GCost = 0;
 				openSet.Add (currentNode);
 				
 				// The loop ends only by the break below. If the open set empties before the target
@@ -249,8 +250,7 @@ namespace QuadaNia
 							// reached yet.
 							openSetCount = openSet.Where(o => o.Node == neighbour).Count();
 							
-							// A node already open keeps its first binding even if this path is
-							// cheaper, so routes found this way may cost more than the shortest.
+							// A node already open is relinked only when this path is shorter.
 							if (openSetCount == 0)
 							{
 								Binding2D bind = new Binding2D();
@@ -262,6 +262,15 @@ namespace QuadaNia
 								if (openSetCount == 0)
 								{
 									openSet.Add(bind);
+								}
+							}
+							else
+							{
+								Binding2D open = openSet.First(o => o.Node == neighbour);
+								if (newGCost < open.GCost)
+								{
+									open.GCost = newGCost;
+									open.Parent = currentBinding;
 								}
 							}
 						}
@@ -283,8 +292,7 @@ namespace QuadaNia
 			{
 				List<Coord2D> route = new List<Coord2D>();
 				
-				// Holds bindings, so the Contains check on the closed set matches only this exact
-				// binding object, not its Node.
+				// Holds bindings, so the closed set is searched by their Node.
 				List<Binding2D> closedSet = new List<Binding2D>();
 				List<Binding2D> openSet = new List<Binding2D>();
 				Binding2D currentBinding = new Binding2D();
@@ -331,7 +339,7 @@ namespace QuadaNia
 					
 					foreach (Binding2D neighbour in currentBinding.Neighbours)
 					{
-						if (closedSet.Contains(neighbour))
+						if (closedSet.Any(c => c.Node == neighbour.Node))
 						{
 							continue;
 						}
@@ -342,13 +350,14 @@ namespace QuadaNia
 							// Matches by Node, since a node reached from two parents has two
 							// distinct bindings.
 							openSetCount = openSet.Where(o => o.Node == neighbour.Node).Count();
+							Binding2D open = openSet.FirstOrDefault(o => o.Node == neighbour.Node) ?? neighbour;
 							
-							// A new binding has a default GCost, so the open-set count and not the
-							// cost decides whether it is added.
-							if (newGCost < neighbour.GCost || openSetCount == 0)
+							// The binding that holds this node in the open set, or else this new
+							// one, takes the cost and parent.
+							if (newGCost < open.GCost || openSetCount == 0)
 							{
-								neighbour.GCost = newGCost;
-								neighbour.Parent = currentBinding;
+								open.GCost = newGCost;
+								open.Parent = currentBinding;
 								
 								if (openSetCount == 0)
 								{
@@ -384,6 +393,7 @@ namespace QuadaNia
 				bool duplicate = false;
 				
 				currentNode = startNode;
+				startNode.GCost = 0;
 				openSet.Add (currentNode);
 				
 				while (!targetFound)
@@ -520,6 +530,15 @@ namespace QuadaNia
 									openSet.Add(bind);
 								}
 							}
+							else
+							{
+								Binding2D open = openSet.First(o => o.Node == neighbour);
+								if (newGCost < open.GCost)
+								{
+									open.GCost = newGCost;
+									open.Parent = currentBinding;
+								}
+							}
 						}
 					}
 					
@@ -584,7 +603,7 @@ namespace QuadaNia
 					
 					foreach (Binding2D neighbour in currentBinding.Neighbours)
 					{
-						if (closedSet.Contains(neighbour))
+						if (closedSet.Any(c => c.Node == neighbour.Node))
 						{
 							continue;
 						}
@@ -593,11 +612,12 @@ namespace QuadaNia
 							newGCost = currentBinding.GCost + distance(currentBinding.Node, neighbour.Node);
 							
 							openSetCount = openSet.Where(o => o.Node == neighbour.Node).Count();
+							Binding2D open = openSet.FirstOrDefault(o => o.Node == neighbour.Node) ?? neighbour;
 							
-							if (newGCost < neighbour.GCost || openSetCount == 0)
+							if (newGCost < open.GCost || openSetCount == 0)
 							{
-								neighbour.GCost = newGCost;
-								neighbour.Parent = currentBinding;
+								open.GCost = newGCost;
+								open.Parent = currentBinding;
 								
 								if (openSetCount == 0)
 								{
@@ -638,6 +658,7 @@ namespace QuadaNia
 				result.NodeCosts = new List<float>();
 				
 				currentNode = startNode;
+				startNode.GCost = 0;
 				openSet.Add (currentNode);
 				
 				while (!targetFound)
@@ -682,8 +703,6 @@ namespace QuadaNia
 						
 						result.RouteNodes.Add(startNode);
 						result.RouteCoords.Add(startNode.Coordinate);
-						// On this path, startNode.GCost is whatever an earlier search left there,
-						// because this method never resets it.
 						result.NodeCosts.Add(startNode.GCost);
 						
 						// The three lists are reversed together so that index i refers to the same
@@ -693,6 +712,7 @@ namespace QuadaNia
 						result.NodeCosts.Reverse();
 						
 						result.TotalCost = total;
+						result.PointCount = result.RouteNodes.Count;
 						
 						break;
 					}
@@ -798,6 +818,7 @@ namespace QuadaNia
 						result.NodeCosts.Reverse();
 						
 						result.TotalCost = total;
+						result.PointCount = result.RouteNodes.Count;
 
 						break;
 					}
@@ -825,6 +846,15 @@ namespace QuadaNia
 								if (openSetCount == 0)
 								{
 									openSet.Add(bind);
+								}
+							}
+							else
+							{
+								Binding2D open = openSet.First(o => o.Node == neighbour);
+								if (newGCost < open.GCost)
+								{
+									open.GCost = newGCost;
+									open.Parent = currentBinding;
 								}
 							}
 						}
@@ -904,6 +934,7 @@ namespace QuadaNia
 						result.NodeCosts.Reverse();
 						
 						result.TotalCost = total;
+						result.PointCount = result.RouteNodes.Count;
 						
 						break;
 					}
@@ -913,7 +944,7 @@ namespace QuadaNia
 					
 					foreach (Binding2D neighbour in currentBinding.Neighbours)
 					{
-						if (closedSet.Contains(neighbour))
+						if (closedSet.Any(c => c.Node == neighbour.Node))
 						{
 							continue;
 						}
@@ -922,11 +953,12 @@ namespace QuadaNia
 							newGCost = currentBinding.GCost + distance(currentBinding.Node, neighbour.Node);
 							
 							openSetCount = openSet.Where(o => o.Node == neighbour.Node).Count();
+							Binding2D open = openSet.FirstOrDefault(o => o.Node == neighbour.Node) ?? neighbour;
 							
-							if (newGCost < neighbour.GCost || openSetCount == 0)
+							if (newGCost < open.GCost || openSetCount == 0)
 							{
-								neighbour.GCost = newGCost;
-								neighbour.Parent = currentBinding;
+								open.GCost = newGCost;
+								open.Parent = currentBinding;
 								
 								if (openSetCount == 0)
 								{

@@ -36,7 +36,6 @@ namespace QuadaNia
 
 		/// <summary>
 		/// Filled by CreateRouteResult. The three lists are parallel and ordered start first.
-		/// PointCount is never assigned by AStar.
 		/// </summary>
 		public class RouteResult2D
 		{

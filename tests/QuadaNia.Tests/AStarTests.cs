@@ -52,8 +52,68 @@ namespace QuadaNia.Tests
                 Assert.Equal(7f, result.RouteCost);
                 Assert.Equal(3f, result.TotalCost);
                 Assert.Equal(3, result.Count);
+                Assert.Equal(3, result.PointCount);
                 Assert.Same(g[1], result[1]);
             }
+        }
+
+        [Fact]
+        public void EveryModeRelinksANodeThatACheaperPathReaches()
+        {
+            var star = new AStar();
+            foreach (AlgorithmWork mode in modes)
+            {
+                // p1 is expanded first and reaches x, but s-r-p2-x is the shorter way to x.
+                Node2D s = node("s", 0, 0), p1 = node("p1", 5, 3), r = node("r", 0, -2), p2 = node("p2", 3, 0), x = node("x", 6, 0), t = node("t", 10, 0);
+                link(s, p1);
+                link(p1, x);
+                link(s, r);
+                link(r, p2);
+                link(p2, x);
+                link(x, t);
+
+                RouteResult2D result = star.CreateRouteResult(s, t, mode);
+                Assert.Equal(new[] { "s", "r", "p2", "x", "t" }, result.RouteNodes.Select(n => n.Name));
+                Assert.Equal(9f + (float)System.Math.Sqrt(13), result.RouteCost, 4);
+            }
+        }
+
+        [Fact]
+        public void EveryModeReachesTheFarCornerOfAGrid()
+        {
+            var star = new AStar();
+            foreach (AlgorithmWork mode in modes)
+            {
+                var grid = new Node2D[12, 12];
+                for (int i = 0; i < 12; i++)
+                    for (int j = 0; j < 12; j++)
+                    {
+                        grid[i, j] = node(i + "," + j, i, j);
+                        if (i > 0) link(grid[i, j], grid[i - 1, j]);
+                        if (j > 0) link(grid[i, j], grid[i, j - 1]);
+                    }
+
+                List<Node2D> route = star.SearchNodes(grid[0, 0], grid[11, 11], mode, 200);
+                Assert.Same(grid[11, 11], route.Last());
+                Assert.Equal(23, route.Count);
+            }
+        }
+
+        [Fact]
+        public void AnInPlaceSearchIgnoresCostsLeftByAnEarlierOne()
+        {
+            var star = new AStar();
+            Node2D[] g = line();
+            RouteResult2D first = star.CreateRouteResult(g[0], g[2]);
+
+            RouteResult2D back = star.CreateRouteResult(g[2], g[0]);
+            Assert.Equal(new[] { 0f, 4f, 7f }, back.NodeCosts);
+            Assert.Equal(7f, back.RouteCost);
+
+            star.SearchNodes(g[0], g[2]);
+            RouteResult2D again = star.CreateRouteResult(g[0], g[2]);
+            Assert.Equal(first.NodeCosts, again.NodeCosts);
+            Assert.Equal(first.RouteCost, again.RouteCost);
         }
     }
 }
