@@ -17,7 +17,7 @@ namespace QuadaNia
 		{
 			/// <summary>
 			/// Returns the route from startNode to targetNode inclusive, in walking order. An
-			/// unknown workType gives null.
+			/// unknown workType gives null, and a target that can't be reached an empty route.
 			/// </summary>
 			public List<Node2D> SearchNodes(Node2D startNode, Node2D targetNode, AlgorithmWork workType = AlgorithmWork.WorkOnInstance, int maxIteration = 1000)
 			{
@@ -111,9 +111,9 @@ namespace QuadaNia
 				startNode.GCost = 0;
 				openSet.Add (currentNode);
 				
-				// The loop ends only by the break below. If the open set empties before the target
-				// is reached, openSet[0] throws.
-				while (!targetFound)
+				// The loop ends by the break below, or with an empty route when the open set empties
+				// before the target is reached.
+				while (!targetFound && openSet.Count > 0)
 				{
 					// Linear scan for the lowest Cost, with ties going to the lowest HCost, so
 					// each step costs O(open set size).
@@ -207,7 +207,7 @@ namespace QuadaNia
 				// stops on its Node.
 				openSet.Add (currentBinding);
 				
-				while (!targetFound)
+				while (!targetFound && openSet.Count > 0)
 				{
 					currentBinding = openSet[0];
 					
@@ -304,7 +304,7 @@ namespace QuadaNia
 				currentBinding.Node = startNode;
 				openSet.Add (currentBinding);
 				
-				while (!targetFound)
+				while (!targetFound && openSet.Count > 0)
 				{
 					currentBinding = openSet[0];
 					
@@ -396,7 +396,7 @@ namespace QuadaNia
 				startNode.GCost = 0;
 				openSet.Add (currentNode);
 				
-				while (!targetFound)
+				while (!targetFound && openSet.Count > 0)
 				{
 					currentNode = openSet[0];
 					
@@ -476,7 +476,7 @@ namespace QuadaNia
 				currentBinding.Node = startNode;
 				openSet.Add (currentBinding);
 				
-				while (!targetFound)
+				while (!targetFound && openSet.Count > 0)
 				{
 					currentBinding = openSet[0];
 					
@@ -569,7 +569,7 @@ namespace QuadaNia
 				currentBinding.Node = startNode;
 				openSet.Add (currentBinding);
 				
-				while (!targetFound)
+				while (!targetFound && openSet.Count > 0)
 				{
 					currentBinding = openSet[0];
 					
@@ -661,7 +661,7 @@ namespace QuadaNia
 				startNode.GCost = 0;
 				openSet.Add (currentNode);
 				
-				while (!targetFound)
+				while (!targetFound && openSet.Count > 0)
 				{
 					currentNode = openSet[0];
 					
@@ -773,7 +773,7 @@ namespace QuadaNia
 				currentBinding.Node = startNode;
 				openSet.Add (currentBinding);
 				
-				while (!targetFound)
+				while (!targetFound && openSet.Count > 0)
 				{
 					currentBinding = openSet[0];
 					
@@ -890,7 +890,7 @@ namespace QuadaNia
 				currentBinding.Node = startNode;
 				openSet.Add (currentBinding);
 				
-				while (!targetFound)
+				while (!targetFound && openSet.Count > 0)
 				{
 					currentBinding = openSet[0];
 					

@@ -54,6 +54,13 @@ namespace QuadaNia.Tests
                 Assert.Equal(3, result.Count);
                 Assert.Equal(3, result.PointCount);
                 Assert.Same(g[1], result[1]);
+
+                // A target that nothing links to gives an empty route, not an exception.
+                g = line();
+                Node2D lone = node("e", 9, 9);
+                Assert.Empty(star.SearchNodes(g[0], lone, mode));
+                Assert.Empty(star.SearchCoords(g[0], lone, mode));
+                Assert.Equal(0, star.CreateRouteResult(g[0], lone, mode).Count);
             }
         }
 
