@@ -461,23 +461,26 @@ namespace QuadaNia.IGE
             int indexCount = 0;
             Fitness = 0;
             Sum = 0;            
-            // Sum and subCount are never reset for each element, so each step adds the mean over
-            // every binding seen so far. A node with no bindings adds a cost of 100 as one entry.
+            // Each element adds the mean over its own bindings, and Sum keeps the total over all of
+            // them. A node with no bindings adds a cost of 100 as one entry.
             foreach (MatrixNode mn in NodeElements)
             {
                 if (PeakNode.Cost < mn.Cost) PeakNode = mn;
                 if (LowestNode.Cost > mn.Cost) LowestNode = mn;                
+                float elementSum = 0;
+                subCount = 0;
                 for (int i = 0; i < mn.BindCount; i++)
                 {
-                    Sum += mn.Bindings[i].BindCost;
+                    elementSum += mn.Bindings[i].BindCost;
                     subCount++;
                 }
                 if(mn.BindCount <= 0)
                 {
-                    Sum += 100.0f;
+                    elementSum += 100.0f;
                     subCount++;                                        
                 }
-                Fitness += Sum / subCount;
+                Sum += elementSum;
+                Fitness += elementSum / subCount;
                 indexCount++;
             }
             Normalized = Fitness / indexCount;
