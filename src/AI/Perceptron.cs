@@ -15,6 +15,9 @@ namespace QuadaNia.AI
 
         internal Thread asyncTrain;
         internal Thread asyncProcess;
+        // Held while a row or a cycle works on net, delta, weights and the run's counters, so the
+        // worker threads and Process take turns.
+        readonly object sync = new object();
 
         internal float[][] inputs;
         internal float[] workingInputs;
@@ -223,8 +226,11 @@ namespace QuadaNia.AI
             float output = 0;
             processDone = false;
             
-            calculate(inputs);
-            output = activation();
+            lock (sync)
+            {
+                calculate(inputs);
+                output = activation();
+            }
 
             lastResult = output;
             processDone = true;
@@ -237,19 +243,27 @@ namespace QuadaNia.AI
         /// <param name="learnRate"></param>
         public void TrainAsync(float learnRate)
         {
-            this.learnRate = learnRate;
-            resetValues();
+            // A worker that is still running sees the new thread at its next cycle and stops.
+            lock (sync)
+            {
+                this.learnRate = learnRate;
+                resetValues();
 
-            asyncTrain = new Thread(asyncTraining);
-            asyncTrain.Start();
+                asyncTrain = new Thread(asyncTraining);
+                asyncTrain.Start();
+            }
         }
         public void ProcessAsync(float[] inputs)
         {
-            processDone = false;
-            workingInputs = inputs;
+            lock (sync)
+            {
+                processDone = false;
+                workingInputs = inputs;
 
-            asyncProcess = new Thread(asyncProcessing);
-            asyncProcess.Start();
+                // Each worker gets its own inputs, so a newer call does not change them.
+                asyncProcess = new Thread(() => asyncProcessing(inputs));
+                asyncProcess.Start();
+            }
         }
 
         void training()
@@ -314,32 +328,38 @@ namespace QuadaNia.AI
             float output = 0f;
             while (iteration < maxIteration)
             {
-                errors = 0;
-
-                for (int C = 0; C < inputLength; ++C)
+                lock (sync)
                 {
-                    // run the outputs result
-                    calculate(inputs[C]);
+                    // A newer TrainAsync call has restarted training, so this worker stops.
+                    if (asyncTrain != Thread.CurrentThread) return;
 
-                    output = activation();
+                    errors = 0;
 
-                    // get the diff then error goes down with direction
-                    delta = outputs[C] - output;
+                    for (int C = 0; C < inputLength; ++C)
+                    {
+                        // run the outputs result
+                        calculate(inputs[C]);
 
-                    // add the error
-                    calculateWeights(C);
+                        output = activation();
 
-                    // if the delta is not zero we found a error
-                    if (delta != 0)
-                        errors++;
-                    
-                    if (Math.Abs(delta) > Math.Abs(maxError)) maxError = delta;
+                        // get the diff then error goes down with direction
+                        delta = outputs[C] - output;
+
+                        // add the error
+                        calculateWeights(C);
+
+                        // if the delta is not zero we found a error
+                        if (delta != 0)
+                            errors++;
+                        
+                        if (Math.Abs(delta) > Math.Abs(maxError)) maxError = delta;
+                    }
+
+                    // finish cycle
+                    iteration++;
+
+                    if (errors == 0) break;
                 }
-
-                // finish cycle
-                iteration++;
-
-                if (errors == 0) break;
 
                 OnPerCyclePassed?.Invoke();
 
@@ -348,17 +368,28 @@ namespace QuadaNia.AI
                 Thread.Sleep(AsyncProcessSpeed);
             }
 
-            trainingDone = true;
+            lock (sync)
+            {
+                if (asyncTrain != Thread.CurrentThread) return;
+                trainingDone = true;
+            }
             OnTrainComplated?.Invoke();
         }
-        void asyncProcessing()
+        void asyncProcessing(float[] activeInputs)
         {
             float output = 0;
-            calculate(workingInputs);
-            output = activation();
+            lock (sync)
+            {
+                calculate(activeInputs);
+                output = activation();
 
-            lastResult = output;
-            processDone = true;
+                // Only the newest ProcessAsync call sets the result and the done flag.
+                if (asyncProcess == Thread.CurrentThread)
+                {
+                    lastResult = output;
+                    processDone = true;
+                }
+            }
 
             OnProcessComplated?.Invoke(output);
         }

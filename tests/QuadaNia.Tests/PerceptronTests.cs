@@ -114,6 +114,21 @@ namespace QuadaNia.Tests
             Assert.Equal(1f, handed);
             Assert.Equal(1f, p.LastProcessResult);
             Assert.True(p.IsProcessDone);
+
+            // Two calls in quick succession: each answers its own inputs, and the newer one's
+            // result is the one kept.
+            for (int run = 0; run < 200; run++)
+            {
+                var answers = new System.Collections.Generic.List<float>();
+                var both = new CountdownEvent(2);
+                p.OnProcessComplated = r => { lock (answers) answers.Add(r); both.Signal(); };
+                p.ProcessAsync(new[] { 1f, 1f });
+                p.ProcessAsync(new[] { 0f, 0f });
+                Assert.True(both.Wait(10000));
+                answers.Sort();
+                Assert.Equal(new[] { 0f, 1f }, answers);
+                Assert.Equal(0f, p.LastProcessResult);
+            }
         }
 
         [Fact]
