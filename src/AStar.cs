@@ -99,11 +99,10 @@ namespace QuadaNia
 				
 				List<Node2D> closedSet = new List<Node2D>();
 				List<Node2D> openSet = new List<Node2D>();
-				Node2D currentNode = new Node2D();
+				Node2D currentNode;
 				float newGCost = 0;
 				bool targetFound = false;
 				int safe = 0;
-				int openSetCount = 0;
 				
 				bool duplicate = false;
 				
@@ -258,11 +257,7 @@ namespace QuadaNia
 								bind.GCost = newGCost;
 								bind.HCost = distance(neighbour, targetNode);
 								bind.Parent = currentBinding;
-								
-								if (openSetCount == 0)
-								{
-									openSet.Add(bind);
-								}
+								openSet.Add(bind);
 							}
 							else
 							{
@@ -385,7 +380,7 @@ namespace QuadaNia
 
 				List<Node2D> closedSet = new List<Node2D>();
 				List<Node2D> openSet = new List<Node2D>();
-				Node2D currentNode = new Node2D();
+				Node2D currentNode;
 				float newGCost = 0;
 				bool targetFound = false;
 				int safe = 0;
@@ -524,11 +519,7 @@ namespace QuadaNia
 								bind.GCost = newGCost;
 								bind.HCost = distance(neighbour, targetNode);
 								bind.Parent = currentBinding;
-								
-								if (openSetCount == 0)
-								{
-									openSet.Add(bind);
-								}
+								openSet.Add(bind);
 							}
 							else
 							{
@@ -563,8 +554,6 @@ namespace QuadaNia
 				bool targetFound = false;
 				int safe = 0;
 				int openSetCount = 0;
-
-				bool duplicate = false;
 				
 				currentBinding.Node = startNode;
 				openSet.Add (currentBinding);
@@ -646,7 +635,7 @@ namespace QuadaNia
 				
 				List<Node2D> closedSet = new List<Node2D>();
 				List<Node2D> openSet = new List<Node2D>();
-				Node2D currentNode = new Node2D();
+				Node2D currentNode;
 				float newGCost = 0;
 				bool targetFound = false;
 				int safe = 0;
@@ -842,11 +831,7 @@ namespace QuadaNia
 								bind.GCost = newGCost;
 								bind.HCost = distance(neighbour, targetNode);
 								bind.Parent = currentBinding;
-								
-								if (openSetCount == 0)
-								{
-									openSet.Add(bind);
-								}
+								openSet.Add(bind);
 							}
 							else
 							{
