@@ -198,34 +198,34 @@ namespace QuadaNia.IGE
         /// distance of 0 gives infinity. Example: d=5, mult=2, Bias=1 gives 10 under Minimize and
         /// 0.4 otherwise.
         /// </summary>
-        private static float normalCalc(float val, float mult, float bs, FitnessFunction fn)
+        private static float normalCalc(float val, float mult, float bias, FitnessFunction fn)
         {
             if (fn == FitnessFunction.Minimize)
-                return Math.Abs(val) * (float)mult;
+                return Math.Abs(val) * mult;
             else
-                return (float)(bs / Math.Abs(val)) * (float)mult;
+                return (bias / Math.Abs(val)) * mult;
         }
         /// <summary>
         /// Minimize returns d²*mult, so d=3 with mult=1 gives 9. Otherwise the result is Bias/d²,
         /// which is 1/9 for the same d.
         /// </summary>
-        private static float quadCalc(float val, float mult, float bs, FitnessFunction fn)
+        private static float quadCalc(float val, float mult, float bias, FitnessFunction fn)
         {
             if (fn == FitnessFunction.Minimize)
-                return (val * val) * (float)mult;
+                return (val * val) * mult;
             else
-                return (float)(bs / (val * val)) * (float)mult;
+                return (bias / (val * val)) * mult;
         }
         /// <summary>
         /// Minimize returns |d³|*mult, so d=2 with mult=1 gives 8. Otherwise the result is
         /// Bias/|d³|. The absolute value only matters for negative d.
         /// </summary>
-        private static float cubicCalc(float val, float mult, float bs, FitnessFunction fn)
+        private static float cubicCalc(float val, float mult, float bias, FitnessFunction fn)
         {
             if (fn == FitnessFunction.Minimize)
-                return (float)(Math.Abs(val * val * val)) * (float)mult;
+                return Math.Abs(val * val * val) * mult;
             else
-                return (float)(bs / Math.Abs(val * val * val)) * (float)mult;
+                return (bias / Math.Abs(val * val * val)) * mult;
         }
     }
 
