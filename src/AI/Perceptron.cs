@@ -20,7 +20,6 @@ namespace QuadaNia.AI
         readonly object sync = new object();
 
         internal float[][] inputs;
-        internal float[] workingInputs;
         internal float[] weights, actualOutputs;
         internal float[] outputs;
         internal float bias, treshold, delta;
@@ -258,7 +257,6 @@ namespace QuadaNia.AI
             lock (sync)
             {
                 processDone = false;
-                workingInputs = inputs;
 
                 // Each worker gets its own inputs, so a newer call does not change them.
                 asyncProcess = new Thread(() => asyncProcessing(inputs));

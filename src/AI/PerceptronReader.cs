@@ -115,15 +115,12 @@ namespace QuadaNia.AI
             // The split uses a single space with nothing removed, so a double space yields an
             // empty entry that fails to parse.
             string[] strWeights = lines[3].Split(' ');
-            float[] floatWeights = new float[strWeights.Length];
-
             perceptron.weights = new float[strWeights.Length];
 
             for (int i = 0; i < strWeights.Length; i++)
             {
-                if (!float.TryParse(strWeights[i], out floatWeights[i]))
+                if (!float.TryParse(strWeights[i], out perceptron.weights[i]))
                     throw new Exception("Weight can not be parsed to float. Index: " + i);
-                perceptron.weights[i] = floatWeights[i];
             }
         }
     }

@@ -5,8 +5,6 @@ namespace QuadaNia.AI
         PerceptronReader read;
         PerceptronWriter write;
 
-        string root;
-
         /// <summary>
         /// Read and Write share the same root path, which is prefixed to every file name.
         /// </summary>
@@ -21,7 +19,6 @@ namespace QuadaNia.AI
 
         public PerceptronStreamer()
         {
-            root = "";
             read = new PerceptronReader();
             write = new PerceptronWriter();
         }
